@@ -103,9 +103,9 @@ namespace com.lanritro.nirvana.nAdminAPI
                 }
                 catch (Exception e)
                 {
-                    // The process does not set a failure exit code here, so callers see a normal
-                    // exit even when the export fails.
+                    // The failure exit code lets a caller tell that the export failed.
                     Console.WriteLine(e.Message);
+                    Environment.ExitCode = 1;
                 }
                 finally
                 {
@@ -270,6 +270,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                     //Yuk! but I need to reinit the object
                     realm.RealmPermissionSet = new RealmPermissionSet();
                     realm.RealmPermissionSet.RealmACLEntry = realmpermset.RealmACLEntry;
+                    realm.RealmPermissionSet.RealmGroupACLEntry = realmpermset.RealmGroupACLEntry;
                     
                     if (datagroups)
                     {
@@ -872,7 +873,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                                 ssl.RealmInterface = entry;
                                 if (via && viaList.size() > 0)
                                 {
-                                    ssl.InterfacePermissionSet.InterfaceACLEntry = ipermset.InterfaceACLEntry;
+                                    ssl.InterfacePermissionSet = ipermset;
                                 }
 
                                 RealmInterfaceSupportedCipherSet cipherSet = new RealmInterfaceSupportedCipherSet();
@@ -922,7 +923,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                                 nsp.RealmInterface = entry;
                                 if (via && viaList.size() > 0)
                                 {
-                                    nsp.InterfacePermissionSet.InterfaceACLEntry = ipermset.InterfaceACLEntry;
+                                    nsp.InterfacePermissionSet = ipermset;
                                 }
                                 set.RealmNSPInterface[numNSP] = nsp;
                                 numNSP++;
@@ -933,7 +934,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                                 nhps.RealmInterface = entry;
                                 if (via && viaList.size() > 0)
                                 {
-                                    nhps.InterfacePermissionSet.InterfaceACLEntry = ipermset.InterfaceACLEntry;
+                                    nhps.InterfacePermissionSet = ipermset;
                                 }
                                 nHTTPSInterface http = (nHTTPSInterface)inf;
                                 nhps.EnableWebSockets = http.isWebSocketEnabled();
@@ -983,6 +984,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                                 {
                                     config.CRLFile = http.getCRLFile();
                                 }
+                                nhps.RealmInterfaceSSLConfig = config;
                                 set.RealmNHPSInterface[numNHPS] = nhps;
                                 numNHPS++;
                             }
@@ -1033,7 +1035,7 @@ namespace com.lanritro.nirvana.nAdminAPI
 
                                 if (via && viaList.size() > 0)
                                 {
-                                    nhp.InterfacePermissionSet.InterfaceACLEntry = ipermset.InterfaceACLEntry;
+                                    nhp.InterfacePermissionSet = ipermset;
                                 }
 
                                 if (this.iplugins)
@@ -1198,7 +1200,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                         }
                     }
                 }
-                
+                ipermset.InterfaceACLEntry = tempList.Cast<InterfaceACLEntry>().ToArray();
             }
 
             /// <summary>
@@ -1257,10 +1259,10 @@ namespace com.lanritro.nirvana.nAdminAPI
                 ChannelAttributesEntry entry = null;
                 com.lanritro.nirvana.client.nChannelAttributes attribs = null;
 
-                // && binds tighter than ||, so this reads (ACLs without channels) or (queue ACLs
-                // without queues). In that case only the name is exported, since the ACLs need it
-                // to identify the store.
-                if (!channels && channelAcls || !queues && queueAcls)
+                // Decided for the leaf's own kind: a channel with channel ACLs but not -channels, or a
+                // queue with queue ACLs but not -queues. In that case only the name is exported,
+                // since the ACLs need it to identify the store.
+                if (node.isChannel() ? !channels && channelAcls : !queues && queueAcls)
                 {
                     entry = new ChannelAttributesEntry();
                     attribs = node.getAttributes();
@@ -1319,7 +1321,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                 StorePropertiesEntry entry = null;
                 com.lanritro.nirvana.client.nStoreProperties attribs = null;
 
-                if (channels || queues)
+                if (node.isChannel() ? channels : queues)
                 {
 
                     attribs = node.getAttributes().getProperties();
@@ -1635,7 +1637,7 @@ namespace com.lanritro.nirvana.nAdminAPI
 
             private void createChannelACL(NirvanaRealm realm, nLeafNode node)
             {
-                if (!channels && !channelAcls)
+                if (!channels && !channelAcls && !joins)
                 {
                     return;
                 }
@@ -1653,9 +1655,9 @@ namespace com.lanritro.nirvana.nAdminAPI
                 entry.ChannelAttributesEntry = createChannelAttributes(node);
                 entry.StorePropertiesEntry = createStoreProperties(node);
 
-                // The key set is built only when the channel has publish keys, so channels without
-                // keys get no key element.
-                if (node.getAttributes().getPublishKeys() != null && node.getAttributes().getPublishKeys().Length > 0)
+                // The key set is built only with -channels and when the channel has publish keys, so
+                // channels without keys get no key element.
+                if (channels && node.getAttributes().getPublishKeys() != null && node.getAttributes().getPublishKeys().Length > 0)
                 {
                     entry.ChannelKeySet = createChannelKeySet(node).ChannelKeyEntry;
                     
@@ -1881,7 +1883,7 @@ namespace com.lanritro.nirvana.nAdminAPI
             {
                 Console.WriteLine("Usage ...\n");
                 Console.WriteLine("nexportrealmxml <rname> <export_file_location>\n");
-                Console.WriteLine("<Optional Arguments> -all -realms -cluster -realmacl -realmcfg -channels -channeacls -joins -queues -queueacls -interfaces -plugins -via\n");
+                Console.WriteLine("<Optional Arguments> -all -realms -cluster -realmacl -realmcfg -channels -channelacls -joins -queues -queueacls -interfaces -plugins -via\n");
             }
 
             public static void report(string line)
