@@ -731,7 +731,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                 }
                 // The key rotation time is converted to long through its string form.
                 sc.RotateEncryptionKeyTime = long.Parse(mconfig.getRotateEncryptionKeyTime().ToString());
-                sc.RotateEnryptionKeyWait = long.Parse(mconfig.getMaxOutstandingPackets().ToString());
+                sc.RotateEnryptionKeyWait = long.Parse(mconfig.getRotateEncryptionKeyWait().ToString());
 
                 RealmMulticastAdvancedConfigurationEntry ac = config.RealmMulticastAdvancedConfigurationEntry;
                 if (ac == null)
@@ -1583,8 +1583,8 @@ namespace com.lanritro.nirvana.nAdminAPI
                     // group gives 3 user slots and 1 group slot.
                     pset.QueueACLEntry = new QueueACLEntry[node.getACLs().size() - numGroups];
                     pset.QueueGroupACLEntry = new QueueGroupACLEntry[numGroups];
-                    // The working lists start from the sized arrays, and entries are then appended
-                    // to them. The arrays written back below are replaced by these lists.
+                    // The working lists start from the sized arrays, and entries fill their slots by
+                    // the counters. The arrays written back below are replaced by these lists.
                     List<QueueGroupACLEntry> temppset = pset.QueueGroupACLEntry.ToList<QueueGroupACLEntry>();
                     List<QueueACLEntry> tempqset = pset.QueueACLEntry.ToList<QueueACLEntry>();
 
@@ -1604,7 +1604,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                             entryACL.pop = tempACL.canPop();
                             entryACL.push = tempACL.canWrite();
                             entryACL.purge = tempACL.canPurge();
-                            temppset.Add(entryACL);
+                            temppset[groupCount] = entryACL;
                             groupCount++;
                         }
                         else
@@ -1619,7 +1619,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                             entryACL.pop = tempACL.canPop();
                             entryACL.push = tempACL.canWrite();
                             entryACL.purge = tempACL.canPurge();
-                            tempqset.Add(entryACL);
+                            tempqset[userCount] = entryACL;
                             userCount++;
                         }
                     }

@@ -186,6 +186,7 @@ namespace com.lanritro.nirvana.nAdminAPI
         public int CRCType;
         public int EncryptionLevel;
         public long RotateEncryptionKeyTime;
+        public long RotateEncryptionKeyWait;
         public int Mode;
         public long KeepAliveInterval;
         public int TTL;
@@ -208,6 +209,7 @@ namespace com.lanritro.nirvana.nAdminAPI
         public int getCRCType() => CRCType;
         public int getEncryptionLevel() => EncryptionLevel;
         public long getRotateEncryptionKeyTime() => RotateEncryptionKeyTime;
+        public long getRotateEncryptionKeyWait() => RotateEncryptionKeyWait;
         public int getMode() => Mode;
         public long getKeepAliveInterval() => KeepAliveInterval;
         public int getTTL() => TTL;

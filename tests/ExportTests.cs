@@ -272,6 +272,7 @@ public class ExportTests
         Assert.Equal(new[] { "mcast0", "mcast1" }, multicast.Select(m => m.RealmMulticastBasicConfigurationEntry.Name));
         Assert.Equal(RealmMulticastSecurityConfigurationEntryCRCtype.HASH, multicast[1].RealmMulticastSecurityConfigurationEntry.CRCtype);
         Assert.Equal(RealmMulticastSecurityConfigurationEntryEncryptionlevel.MEDIUM, multicast[0].RealmMulticastSecurityConfigurationEntry.encryptionlevel);
+        Assert.Equal(30, multicast[0].RealmMulticastSecurityConfigurationEntry.RotateEnryptionKeyWait);
         Assert.Equal(RealmMulticastAdvancedConfigurationEntryACKmode.MANUAL, multicast[1].RealmMulticastAdvancedConfigurationEntry.ACKmode);
         Assert.Equal(1400, multicast[0].RealmMulticastAdvancedConfigurationEntry.PacketSize);
     }
