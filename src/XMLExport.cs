@@ -249,12 +249,10 @@ namespace com.lanritro.nirvana.nAdminAPI
 
                     // Only the top-level nodes are read here. Nested containers are handled by
                     // createContainerACL recursion.
-                    IEnumerator e = ((nContainer)node).getNodes();
+                    IEnumerator e = node.getNodes();
                     while (e.MoveNext())
                     {
-                        object o = (object)e.Current;
-                         
-                        nNode item = (nNode)o;
+                        nNode item = (nNode)e.Current;
                         if (item is nLeafNode)
                         {
                             //Create the leafnodes
@@ -450,7 +448,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                 {
 
 
-                    IEnumerator e = ((nContainer)cluster).getNodes();
+                    IEnumerator e = cluster.getNodes();
 
                     // A realm belongs to at most one cluster, so the set always holds exactly one
                     // entry.
@@ -619,8 +617,7 @@ namespace com.lanritro.nirvana.nAdminAPI
 					int i = 0;
 					while (e.MoveNext())
 					{
-						object o = (object) e.Current;
-						nConfigGroup conG = (nConfigGroup) o;
+						nConfigGroup conG = (nConfigGroup) e.Current;
 						ConfigGroup cg = new ConfigGroup();
 						cg.name = conG.Name;
 						
@@ -630,8 +627,7 @@ namespace com.lanritro.nirvana.nAdminAPI
 						cg.ConfigItem = new ConfigItem[conG.Length()];
 						while (item.MoveNext())
 						{
-							object o1 = (object) item.Current;
-							nConfigEntry conEntry = (nConfigEntry) o1;
+							nConfigEntry conEntry = (nConfigEntry) item.Current;
 							ConfigItem ci = new ConfigItem();
 							ci.name = conEntry.Name;
 							ci.value = conEntry.Value;
@@ -729,9 +725,8 @@ namespace com.lanritro.nirvana.nAdminAPI
                             break;
                         }
                 }
-                // The key rotation time is converted to long through its string form.
-                sc.RotateEncryptionKeyTime = long.Parse(mconfig.getRotateEncryptionKeyTime().ToString());
-                sc.RotateEnryptionKeyWait = long.Parse(mconfig.getRotateEncryptionKeyWait().ToString());
+                sc.RotateEncryptionKeyTime = mconfig.getRotateEncryptionKeyTime();
+                sc.RotateEnryptionKeyWait = mconfig.getRotateEncryptionKeyWait();
 
                 RealmMulticastAdvancedConfigurationEntry ac = config.RealmMulticastAdvancedConfigurationEntry;
                 if (ac == null)
@@ -815,7 +810,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                     nMulticastConfiguration[] configs = mm.getMulticastConfigurations();
                     for (int i = 0; i < configs.Length; i++)
                     {
-                        nMulticastConfiguration mconfig = (nMulticastConfiguration)configs.GetValue(i);
+                        nMulticastConfiguration mconfig = configs[i];
                         RealmMulticastConfigurationEntry config = createMulticastConfiguration(mconfig);
                         tempMulticast.Add(config);
                     }
@@ -1182,7 +1177,7 @@ namespace com.lanritro.nirvana.nAdminAPI
 
                 while (e.MoveNext())
                 {
-                    object o = (object)e.Current;
+                    object o = e.Current;
                     // Only via entries are considered. Groups and single users are told apart by
                     // isGroup.
                     if (o is nInterfaceViaEntry)
@@ -1214,8 +1209,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                     IEnumerator e = node.getNodes();
                     while (e.MoveNext())
                     {
-                        object o = (object)e.Current;
-                        nNode item = (nNode)o;
+                        nNode item = (nNode)e.Current;
                         if (item is nLeafNode)
                         {
                             //Create the leafnodes
@@ -1257,7 +1251,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                 }
 
                 ChannelAttributesEntry entry = null;
-                com.lanritro.nirvana.client.nChannelAttributes attribs = null;
+                nChannelAttributes attribs = null;
 
                 // Decided for the leaf's own kind: a channel with channel ACLs but not -channels, or a
                 // queue with queue ACLs but not -queues. In that case only the name is exported,
@@ -1319,7 +1313,7 @@ namespace com.lanritro.nirvana.nAdminAPI
             private StorePropertiesEntry createStoreProperties(nLeafNode node)
             {
                 StorePropertiesEntry entry = null;
-                com.lanritro.nirvana.client.nStoreProperties attribs = null;
+                nStoreProperties attribs = null;
 
                 if (node.isChannel() ? channels : queues)
                 {
@@ -1463,7 +1457,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                     return null;
                 }
 
-                com.lanritro.nirvana.client.nChannelAttributes attribs = null;
+                nChannelAttributes attribs = null;
                 nChannelPublishKeys[] pubKeys = null;
                 ChannelKeySet cKeys=new ChannelKeySet();
 
@@ -1585,8 +1579,8 @@ namespace com.lanritro.nirvana.nAdminAPI
                     pset.QueueGroupACLEntry = new QueueGroupACLEntry[numGroups];
                     // The working lists start from the sized arrays, and entries fill their slots by
                     // the counters. The arrays written back below are replaced by these lists.
-                    List<QueueGroupACLEntry> temppset = pset.QueueGroupACLEntry.ToList<QueueGroupACLEntry>();
-                    List<QueueACLEntry> tempqset = pset.QueueACLEntry.ToList<QueueACLEntry>();
+                    List<QueueGroupACLEntry> temppset = pset.QueueGroupACLEntry.ToList();
+                    List<QueueACLEntry> tempqset = pset.QueueACLEntry.ToList();
 
                     int groupCount = 0;
                     int userCount = 0;
@@ -1741,20 +1735,19 @@ namespace com.lanritro.nirvana.nAdminAPI
                 // the user array. Each only advances when an entry is written to its own array.
                 while (enum1.MoveNext())
                 {
-                    object o = (object)enum1.Current;
-                    nRealmACLEntry entry = (nRealmACLEntry)o;
+                    nRealmACLEntry entry = (nRealmACLEntry)enum1.Current;
                     // A null entry is skipped and fills neither array.
                     if (entry != null)
                     {
                         if (entry.isGroup())
                         {
-                            RealmGroupACLEntry gr = createRealmGroupACLEntry((nRealmACLEntry)o);
+                            RealmGroupACLEntry gr = createRealmGroupACLEntry(entry);
                             rpermset.RealmGroupACLEntry[aentry] = gr;
                             aentry++;
                         }
                         else
                         {
-                            RealmACLEntry re = createRealmACLEntry((nRealmACLEntry)o);
+                            RealmACLEntry re = createRealmACLEntry(entry);
                             rpermset.RealmACLEntry[gentry] = re;
                             gentry++;
                         }
@@ -1796,8 +1789,7 @@ namespace com.lanritro.nirvana.nAdminAPI
 
             private RealmACLEntry createRealmACLEntry(nRealmACLEntry entry)
             {
-                RealmACLEntry re;
-                re = new RealmACLEntry();
+                RealmACLEntry re = new RealmACLEntry();
 
                 re.name = entry.Name;
                 re.host = entry.getHost();
@@ -1818,8 +1810,7 @@ namespace com.lanritro.nirvana.nAdminAPI
             }
             private RealmGroupACLEntry createRealmGroupACLEntry(nRealmACLEntry entry)
             {
-                RealmGroupACLEntry re;
-                re = new RealmGroupACLEntry();
+                RealmGroupACLEntry re = new RealmGroupACLEntry();
 
                 re.groupname = entry.Name;
                 re.connectToRealm = entry.canAccessTheRealm();
@@ -1840,16 +1831,14 @@ namespace com.lanritro.nirvana.nAdminAPI
 
             private InterfaceACLEntry createInterfaceACLEntry(nInterfaceViaEntry entry)
             {
-                InterfaceACLEntry ie;
-                ie = new InterfaceACLEntry();
+                InterfaceACLEntry ie = new InterfaceACLEntry();
                 ie.name = entry.Name;
                 ie.host = entry.getHost();
                 return ie;
             }
             private InterfaceGroupACLEntry createInterfaceGroupACLEntry(nInterfaceViaEntry entry)
             {
-                InterfaceGroupACLEntry ie;
-                ie = new InterfaceGroupACLEntry();
+                InterfaceGroupACLEntry ie = new InterfaceGroupACLEntry();
                 ie.groupname = entry.Name;
                 return ie;
             }
