@@ -988,14 +988,14 @@ namespace com.lanritro.nirvana.nAdminAPI
                                 RealmNHPInterfaceEntry nhp = new RealmNHPInterfaceEntry();
 
                                 nHTTPInterface http = (nHTTPInterface)inf;
-                                JavascriptConfigEntryType javaType = new JavascriptConfigEntryType();
+                                JavascriptConfigEntryType javascriptConfig = new JavascriptConfigEntryType();
                                 
-                                javaType.EnableWebSockets = http.isWebSocketEnabled();
-                                javaType.EnableNativeComet = http.isNativeCometAllowed();
-                                javaType.AjaxLPActiveDelay = http.getAjaxLPActiveDelay();
-                                javaType.AjaxLPIdleDelay = http.getAjaxLPIdleDelay();
+                                javascriptConfig.EnableWebSockets = http.isWebSocketEnabled();
+                                javascriptConfig.EnableNativeComet = http.isNativeCometAllowed();
+                                javascriptConfig.AjaxLPActiveDelay = http.getAjaxLPActiveDelay();
+                                javascriptConfig.AjaxLPIdleDelay = http.getAjaxLPIdleDelay();
 
-                                CustomHeadersConfigEntryType[] cheadersNet = javaType.CustomHeadersConfig;
+                                CustomHeadersConfigEntryType[] cheadersNet = javascriptConfig.CustomHeadersConfig;
 
                                 List<CustomHeadersConfigEntryType> chList;
                                 if (cheadersNet != null)
@@ -1021,10 +1021,10 @@ namespace com.lanritro.nirvana.nAdminAPI
                                         nethead.UserAgents = ch.getUserAgents();
                                         chList.Add(nethead);
                                     }
-                                    javaType.CustomHeadersConfig = chList.ToArray();
+                                    javascriptConfig.CustomHeadersConfig = chList.ToArray();
                                 }
 
-                                nhp.JavascriptConfigEntry = javaType;
+                                nhp.JavascriptConfigEntry = javascriptConfig;
 
                                 nhp.RealmInterface = entry;
 
@@ -1517,20 +1517,20 @@ namespace com.lanritro.nirvana.nAdminAPI
                         {
                             nJoinDetails jDetails = (nJoinDetails)joinDetails.Current;
                             
-                            string from1 = node.getAbsolutePath();
-                            string to1 = jDetails.getRemoteNode().getAbsolutePath();
+                            string fromPath = node.getAbsolutePath();
+                            string toPath = jDetails.getRemoteNode().getAbsolutePath();
                             if (clusterMode)
                             {
-                                from1 = node.getAttributes().getFullName();
-                                to1 = jDetails.getRemoteNode().getAttributes().getFullName();
+                                fromPath = node.getAttributes().getFullName();
+                                toPath = jDetails.getRemoteNode().getAttributes().getFullName();
                             }
 
                             ChannelJoinEntry jentry = new ChannelJoinEntry();
-                            jentry.to = to1;
+                            jentry.to = toPath;
                             jentry.filter = jDetails.getSelector();
                             jentry.hopcount = jDetails.getHopCount();
                             jentry.allowPurge = jDetails.allowPurgeRequests();
-                            jentry.from = from1;
+                            jentry.from = fromPath;
                             jset.ChannelJoinEntry[count] = jentry;
                             count++;
                             
@@ -1579,8 +1579,8 @@ namespace com.lanritro.nirvana.nAdminAPI
                     pset.QueueGroupACLEntry = new QueueGroupACLEntry[numGroups];
                     // The working lists start from the sized arrays, and entries fill their slots by
                     // the counters. The arrays written back below are replaced by these lists.
-                    List<QueueGroupACLEntry> temppset = pset.QueueGroupACLEntry.ToList();
-                    List<QueueACLEntry> tempqset = pset.QueueACLEntry.ToList();
+                    List<QueueGroupACLEntry> groupEntries = pset.QueueGroupACLEntry.ToList();
+                    List<QueueACLEntry> userEntries = pset.QueueACLEntry.ToList();
 
                     int groupCount = 0;
                     int userCount = 0;
@@ -1598,7 +1598,7 @@ namespace com.lanritro.nirvana.nAdminAPI
                             entryACL.pop = tempACL.canPop();
                             entryACL.push = tempACL.canWrite();
                             entryACL.purge = tempACL.canPurge();
-                            temppset[groupCount] = entryACL;
+                            groupEntries[groupCount] = entryACL;
                             groupCount++;
                         }
                         else
@@ -1613,13 +1613,13 @@ namespace com.lanritro.nirvana.nAdminAPI
                             entryACL.pop = tempACL.canPop();
                             entryACL.push = tempACL.canWrite();
                             entryACL.purge = tempACL.canPurge();
-                            tempqset[userCount] = entryACL;
+                            userEntries[userCount] = entryACL;
                             userCount++;
                         }
                     }
 
-                    pset.QueueGroupACLEntry = temppset.ToArray();
-                    pset.QueueACLEntry = tempqset.ToArray();
+                    pset.QueueGroupACLEntry = groupEntries.ToArray();
+                    pset.QueueACLEntry = userEntries.ToArray();
                     entry.QueuePermissionSet = pset;
                 }
 
@@ -1725,31 +1725,31 @@ namespace com.lanritro.nirvana.nAdminAPI
                 numChannels++;
             }
 
-            private void createRealmACLList(RealmPermissionSet rpermset, IEnumerator enum1)
+            private void createRealmACLList(RealmPermissionSet rpermset, IEnumerator entries)
             {
 
-                int aentry = 0;
-                int gentry = 0;
+                int groupCount = 0;
+                int userCount = 0;
 
-                // Each array has its own cursor: aentry indexes the group array and gentry indexes
-                // the user array. Each only advances when an entry is written to its own array.
-                while (enum1.MoveNext())
+                // Each array has its own cursor, and each only advances when an entry is written
+                // to its own array.
+                while (entries.MoveNext())
                 {
-                    nRealmACLEntry entry = (nRealmACLEntry)enum1.Current;
+                    nRealmACLEntry entry = (nRealmACLEntry)entries.Current;
                     // A null entry is skipped and fills neither array.
                     if (entry != null)
                     {
                         if (entry.isGroup())
                         {
                             RealmGroupACLEntry gr = createRealmGroupACLEntry(entry);
-                            rpermset.RealmGroupACLEntry[aentry] = gr;
-                            aentry++;
+                            rpermset.RealmGroupACLEntry[groupCount] = gr;
+                            groupCount++;
                         }
                         else
                         {
                             RealmACLEntry re = createRealmACLEntry(entry);
-                            rpermset.RealmACLEntry[gentry] = re;
-                            gentry++;
+                            rpermset.RealmACLEntry[userCount] = re;
+                            userCount++;
                         }
                     }
                 }
